@@ -268,7 +268,7 @@ namespace ACAD2009
                 m_data.Add(new TypedValue((int)(DxfCode.Int32), Convert.ToInt32(rnd.Next(0, 6))));
                 // The test text read from item 6 is stored unchanged. If that item is absent, it
                 // is null, and the conversion stores an empty string.
-                m_data.Add(new TypedValue((int)(DxfCode.Text), Convert.ToString(m_str_Test_Information)));
+                m_data.Add(new TypedValue((int)(DxfCode.Text), Convert.ToString((object)m_str_Test_Information)));
                 // The stored flag decides which of the five hardware fields comes first. The CPU
                 // identifier moves from position 1 to 5 for remainders 0 to 4. Remainders 5 and 6
                 // both use the reversed layout, which puts the CPU identifier third. A reader must
