@@ -38,10 +38,9 @@ namespace Autodesk.AutoCAD.ApplicationServices
         /// <summary>
         /// Opens a new, empty drawing and makes it the active one.
         /// </summary>
-        public Document Add()
+        public void Add()
         {
             MdiActiveDocument = new Document();
-            return MdiActiveDocument;
         }
     }
 
