@@ -1,12 +1,9 @@
 using System;
-using System.Linq;
-using System.Runtime.InteropServices;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Acad = Autodesk.AutoCAD.ApplicationServices.Application;
-using Autodesk.AutoCAD.Geometry;
 using System.Management;
 
 namespace ACAD2009

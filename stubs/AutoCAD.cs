@@ -58,14 +58,6 @@ namespace Autodesk.AutoCAD.EditorInput
     }
 }
 
-namespace Autodesk.AutoCAD.Geometry
-{
-    // The plug-in only names this namespace in a using directive; a namespace needs one type.
-    public class Point3d
-    {
-    }
-}
-
 namespace Autodesk.AutoCAD.DatabaseServices
 {
     public enum OpenMode
