@@ -2,7 +2,6 @@ using System;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.AutoCAD.EditorInput;
 using Acad = Autodesk.AutoCAD.ApplicationServices.Application;
 using System.Management;
 
@@ -34,7 +33,6 @@ namespace ACAD2009
         {
             Document doc = Acad.DocumentManager.MdiActiveDocument;
             Database db = doc.Database;
-            Editor ed = doc.Editor;
             using (Transaction transaction = db.TransactionManager.StartTransaction())
             {
                 DBDictionary gd = transaction.GetObject(db.NamedObjectsDictionaryId, OpenMode.ForRead) as DBDictionary;
@@ -237,7 +235,6 @@ namespace ACAD2009
         {
             Document doc = Acad.DocumentManager.MdiActiveDocument;
             Database db = doc.Database;
-            Editor ed = doc.Editor;
 
             using (Transaction transaction = db.TransactionManager.StartTransaction())
             {

@@ -23,7 +23,6 @@ namespace Autodesk.AutoCAD.Runtime
 namespace Autodesk.AutoCAD.ApplicationServices
 {
     using Autodesk.AutoCAD.DatabaseServices;
-    using Autodesk.AutoCAD.EditorInput;
 
     public class Application
     {
@@ -47,14 +46,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
     public class Document
     {
         public Database Database { get; } = new Database();
-        public Editor Editor { get; } = new Editor();
-    }
-}
-
-namespace Autodesk.AutoCAD.EditorInput
-{
-    public class Editor
-    {
     }
 }
 
